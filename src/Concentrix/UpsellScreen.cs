@@ -1,0 +1,224 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+
+public class UpsellScreen : Screen, MenuHandler
+{
+	private MenuManager _mm = new MenuManager();
+
+	private Color _c1 = new Color(Color.Black, 255);
+	private Color _c2 = new Color(Color.White, 255);
+	private Color _c3;
+	private Vector2 _v1;
+
+	private string[] _items = new string[]
+	{
+		"8 challenging play modes,", "12 original music tracks,",
+		"experience Concentrix!"
+	};
+
+	public override void loadContent()
+	{
+	}
+	
+	public override void unloadContent() {}
+
+	public override void input()
+	{
+		if (!Guide.IsTrialMode)
+			Manager.Remove(this, 10);
+
+		if (Visible)
+		{
+			_mm.input(Manager.InputManager);
+
+			if (Manager.InputManager.isKeyDownEvent(InputManager.A))
+			{
+				Manager.Game.Exit();
+			}
+			else if (Manager.InputManager.isKeyDownEvent(InputManager.B))
+			{
+				Manager.Remove(this, 10);
+			}
+			else if (Manager.InputManager.isKeyDownEvent(InputManager.X))
+			{
+				int playerIndex = Manager.InputManager.getLastX();
+				if (XnaUtils.canPlayerPurchaseContent((PlayerIndex)playerIndex))
+				{
+					Guide.ShowMarketplace((PlayerIndex)playerIndex);
+				}
+				else
+				{
+					Manager.Add(new CantBuyScreen(playerIndex), 10);
+				}
+			}
+		}
+	}
+
+	public override void update(float transition)
+	{
+		Concentrix.Game g = (Concentrix.Game)Manager.Game;
+		GameplayScreen gameplayScreen = g._gameplayScreen;
+		gameplayScreen.playSong(false);
+	}
+
+	public override void draw(float transition)
+	{
+		const string header = "Unlock Full Game";
+		const string msg1 = "Visit   www.gamestudio.example   for more";
+		const string msg2 = "great games and free downloadable content";
+		const string cancel = "Exit";
+		const string confirm = "Main Menu";
+		const string market = "Unlock Full Game";
+
+		SpriteBatch sb = Manager.SpriteBatch;
+		sb.Begin();
+
+		Viewport vp = Manager.GraphicsDevice.Viewport;
+
+		int adj = 0;
+		if (transition < 0)
+		{
+			adj = (int)(Math.Pow(transition, 2) * vp.Width * 3 / 4);
+		}
+
+		Color color = ((BackgroundScreen)Manager.Screens[0]).HueFG;
+		_c3.R = color.R;
+		_c3.G = color.G;
+		_c3.B = color.B;
+
+		if (transition > 0)
+		{
+			float a = 1 - (float)Math.Pow(transition, 2);
+			_c1.A = (byte)(a * 255);
+			_c2.A = (byte)(a * 255);
+			_c3.A = (byte)(a * 255);
+		}
+		else
+		{
+			_c1.A = 255;
+			_c2.A = 255;
+			_c3.A = 255;
+		}
+
+		float seconds = ((float)(Manager.Frame % 30) / 30f);
+		double radians = seconds * 2.0f * Math.PI;
+		double sine = Math.Sin(radians);
+
+		int inc = (int)(1.2 * Manager.LargeFont.LineSpacing);
+		int ta = transition > 0 ? 0 : 3;
+
+		_v1.X = -adj + vp.Width / 4f;
+		_v1.Y = 48;
+		_v1.X -= vp.Width / 16f;
+		ScreenManager.drawString(sb, Manager.SuperFont, header, _v1, _c2, _c1, ta, 1.0f);
+
+		_v1.X = adj + vp.Width / 3f;
+		_v1.Y = vp.Height * 0.3f;
+		int numItems = _items.Length;
+
+		_v1.X -= vp.Width / 16f;
+		_v1.X -= 32;
+		
+		for (int i = 0; i != numItems; ++i)
+		{
+			Color c = _c2;
+			float uiscale = 1.0f;
+			ScreenManager.drawString(sb, Manager.LargeFont, _items[i], _v1, c, _c1, ta, uiscale);
+			_v1.Y += inc;
+			_v1.X += 32;
+		}
+
+		ta = transition > 0 ? 0 : 2;
+
+		if (msg1 != null)
+		{
+			_v1.X = adj + vp.Width / 4f;
+			_v1.Y += inc / 2;
+
+			ScreenManager.drawString(sb, Manager.MediumFont, msg1, _v1, _c2, _c1, ta, 1.0f);
+		}
+
+		if (msg2 != null)
+		{
+			_v1.Y += inc / 2;
+			_v1.X += 64;
+			ScreenManager.drawString(sb, Manager.MediumFont, msg2, _v1, _c2, _c1, ta, 1.0f);
+		}
+
+		if (transition <= 0)
+		{
+			if (cancel != null)
+			{
+				_v1.X = 640;
+				_v1.Y = 616;
+
+				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnA, _v1, Color.White);
+				_v1.X += 40;
+				ScreenManager.drawString(sb, Manager.MediumFont, cancel, _v1,
+					Color.White, Color.Black, 1, 1.0f);
+			}
+
+			if (confirm != null)
+			{
+				_v1.X = 853;
+				_v1.Y = 616;
+				
+				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnB, _v1, Color.White);
+				_v1.X += 40;
+				ScreenManager.drawString(sb, Manager.MediumFont, confirm, _v1,
+					Color.White, Color.Black, 1, 1.0f);
+			}
+
+			if (market != null)
+			{
+				_v1.X = 321;
+				_v1.Y = 616;
+
+				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnX, _v1, Color.White);
+				_v1.X += 40;
+
+				float elapsedSeconds = ScreenManager._gameTime.TotalGameTime.Milliseconds;
+				float s = (float)Math.Sin(elapsedSeconds / 1000f * 2.0f * Math.PI);
+				Color c = (s < 0 ? Color.Black : Color.White);
+
+				Color Color = Color.Lerp(_c3, c, Math.Abs(s) * 0.25f);
+
+				ScreenManager.drawString(sb, Manager.MediumFont, market, _v1,
+					Color, Color.Black, 1, 1.0f);
+			}
+		}
+
+		sb.End();
+	}
+
+	public override void onBeginTransitionIn()
+	{
+		Enabled = true;
+		Visible = true;
+
+		Concentrix.Game g = (Concentrix.Game)Manager.Game;
+		GameplayScreen gameplayScreen = g._gameplayScreen;
+		gameplayScreen.playSoundEffect(1);
+	}
+
+	public override void onEndTransitionOut()
+	{
+		Enabled = false;
+		Visible = false;
+	}
+
+	public void onSelectedIndexChanged(int oldSelectedIndex)
+	{
+		Concentrix.Game g = (Concentrix.Game)Manager.Game;
+		GameplayScreen gameplayScreen = g._gameplayScreen;
+
+		gameplayScreen.playSoundEffect(4);
+	}
+
+	public void onAction()
+	{
+		// NA
+	}
+}

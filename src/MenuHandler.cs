@@ -1,0 +1,5 @@
+public interface MenuHandler
+{
+	void onSelectedIndexChanged(int oldSelectedIndex);
+	void onAction();
+}

@@ -1,0 +1,205 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+
+//changetype CantBuyScreen extends Screen
+/// <summary>
+/// Start the trial mode marketplace or present a Sign In dialog.
+/// When started this screen stays visible until whatever dialog we
+/// started is shutdown. We use IsVisible to track user progress.
+/// </summary>
+public class CantBuyScreen : Screen, MenuHandler
+{
+	private MenuManager _mm = new MenuManager();
+
+	private int _playerIndex = -1;
+
+	private Color _c1 = new Color(Color.Black, 255);
+	private Color _c2 = new Color(Color.White, 255);
+	private Color _c3 = new Color();
+	private Vector2 _v1 = new Vector2();
+
+	private string[] _items = {
+		"You must be signed in to Xbox Live",
+		"to purchase the full version of Concentrix.",
+		"",
+		"You also must have appropriate permissions,",
+		"so children please ask your parents."
+	};
+	private bool _dismissing = false;
+
+	public CantBuyScreen(int playerIndex)
+	{
+		_playerIndex = playerIndex;
+	}
+
+	public override void loadContent()
+	{
+	}
+
+	public override void unloadContent()
+	{
+	}
+
+	public override void input()
+	{
+		if (Visible) {
+			_mm.input(Manager.InputManager);
+			if (Manager.InputManager.isKeyDownEvent(Key.Back_p1)) {
+				Manager.Remove(this, 10);
+				_dismissing = true;
+			}
+			else if (Manager.InputManager.isKeyDownEvent(Key.X_p1)) {
+				Guide.ShowSignIn(1, false);
+			}
+		}
+	}
+
+	public override void update(float transition)
+	{
+		bool gs = Manager.Screens.Length == 5;
+		GameplayScreen g = ((Concentrix.Game)Manager.Game)._gameplayScreen;
+		g.playSong(gs);
+
+		if (!Guide.IsVisible && !_dismissing) {
+			try {
+				if (!Guide.IsTrialMode) {
+					Manager.Remove(this, 10);
+					_dismissing = true;
+				}
+				else if (XnaUtils.canPlayerPurchaseContent((PlayerIndex)(_playerIndex))) {
+					Guide.ShowMarketplace((PlayerIndex)(_playerIndex));
+				}
+			} catch (Exception) {
+			}
+		}
+	}
+
+	public override void draw(float transition)
+	{
+		string title = "Please Sign In";
+		string desc1 = null;
+		string desc2 = null;
+		string btnA = null;
+		string btnB = "Back";
+		string btnX = "Sign In";
+
+		bool dual = Manager.Screens.Length == 5;
+
+		BackgroundScreen bs = (BackgroundScreen)Manager.Screens[0];
+		SpriteBatch spriteBatch = Manager.SpriteBatch;
+		spriteBatch.Begin();
+		Viewport vp = Manager.GraphicsDevice.Viewport;
+
+		int menuOffset = 0;
+		if (transition < 0) {
+			menuOffset = (int)(Math.Pow((double)transition, 2)
+					* vp.Width * 3 / 4);
+		}
+
+		Color cfg = ((BackgroundScreen)Manager.Screens[0]).HueFG;
+		_c3.R = cfg.R;
+		_c3.G = cfg.G;
+		_c3.B = cfg.B;
+
+		// fade in menu
+		if (0 < transition) {
+			float alpha = 1 - (float)Math.Pow((double)transition, 2);
+			_c1.A = (byte)(alpha * 255);
+			_c2.A = (byte)(alpha * 255);
+			_c3.A = (byte)(alpha * 255);
+		} else {
+			_c1.A = 255;
+			_c2.A = 255;
+			_c3.A = 255;
+		}
+
+		int lsBig = (int)(Manager.LargeFont.LineSpacing * 1.2);
+
+		int opt = 0 < transition ? 0 : 3;
+		_v1.X = -menuOffset + vp.Width / 4f;
+		_v1.Y = MainMenuScreen.TITLE_Y;
+		ScreenManager.drawString(spriteBatch, Manager.SuperFont,
+				title, _v1, _c2, _c1, opt);
+
+		opt = 0 < transition ? 0 : 2;
+		_v1.X = menuOffset + vp.Width / 3f;
+		if (dual)
+			_v1.X -= vp.Width / 32f;
+		_v1.Y = vp.Height * 0.3f;
+		int count = _items.Length;
+		for (int i = 0; i != count; i++) {
+			Color fill = _c2;
+			float scale = 1;
+			ScreenManager.drawString(spriteBatch, Manager.MediumFont,
+					_items[i], _v1, fill, _c1, opt, scale);
+			_v1.Y += lsBig / 2;
+		}
+
+		if (desc1 != null) {
+			_v1.X = menuOffset + vp.Width / 4f;
+			_v1.Y += lsBig / 2;      // extra separation
+			ScreenManager.drawString(spriteBatch, Manager.MediumFont,
+					desc1, _v1, _c2, _c1, opt);
+			if (desc2 != null) {
+				_v1.Y += lsBig / 2;
+				_v1.X += 64;
+				ScreenManager.drawString(spriteBatch, Manager.MediumFont,
+						desc2, _v1, _c2, _c1, opt);
+			}
+		}
+
+		if (transition <= 0) {
+			if (btnA != null) {
+				_v1.X = MainMenuScreen.BTN_A_X;
+				_v1.Y = MainMenuScreen.BTN_A_Y;
+				spriteBatch.Draw(bs._texBtnA, _v1, Color.White);
+				_v1.X += 40;
+				ScreenManager.drawString(spriteBatch, Manager.MediumFont,
+						btnA, _v1, Color.White, Color.Black, 1);
+			}
+
+			if (btnB != null) {
+				_v1.X = MainMenuScreen.BTN_B_X;
+				_v1.Y = MainMenuScreen.BTN_B_Y;
+				spriteBatch.Draw(bs._texBtnB, _v1, Color.White);
+				_v1.X += 40;
+				ScreenManager.drawString(spriteBatch, Manager.MediumFont,
+						btnB, _v1, Color.White, Color.Black, 1);
+			}
+
+			if (btnX != null) {
+				_v1.X = MainMenuScreen.BTN_X_X;
+				_v1.Y = MainMenuScreen.BTN_X_Y;
+				spriteBatch.Draw(bs._texBtnX, _v1, Color.White);
+				_v1.X += 40;
+				ScreenManager.drawString(spriteBatch, Manager.MediumFont,
+						btnX, _v1, Color.White, Color.Black, 1);
+			}
+		}
+		spriteBatch.End();
+	}
+
+	public override void onBeginTransitionIn()
+	{
+		Enabled = true;
+		Visible = true;
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(1);
+	}
+
+	public override void onEndTransitionOut()
+	{
+		Enabled = false;
+		Visible = false;
+	}
+
+	public void onSelectedIndexChanged(int oldSelectedIndex)
+	{
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(4);
+	}
+
+	public void onAction()
+	{
+	}
+}

@@ -1,0 +1,175 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+//changetype CreditsScreen extends Screen
+/// <summary>
+/// The CreditsScreen
+/// </summary>
+public class CreditsScreen : Screen, MenuHandler
+{
+	private MenuManager _mm = new MenuManager();
+
+	private Color _c1 = new Color(Color.Black, 255);
+	private Color _c2 = new Color(Color.White, 255);
+	private Color _c3 = new Color();
+	private Vector2 _v1 = new Vector2();
+
+	private string[] _items = {
+		"game by Alex Example",
+		"music by Sample Sound"
+	};
+
+	public override void loadContent()
+	{
+	}
+
+	public override void unloadContent() { }
+
+	public override void input()
+	{
+		if (Visible) {
+			_mm.input(Manager.InputManager);
+			if (Manager.InputManager.isKeyDownEvent(Key.Back_p1)) {
+				Manager.Remove(this, 10);
+			}
+		}
+	}
+
+	public override void update(float transition)
+	{
+		GameplayScreen gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
+		gs.playSong(false);
+	}
+
+	public override void draw(float transition)
+	{
+		string title = "Credits";
+		string desc1 = "Visit   www.gamestudio.example   for more";
+		string desc2 = "great games and free downloadable content";
+		string btnA = null;
+		string btnB = "Back";
+		string btnX = null;
+
+		SpriteBatch sb = Manager.SpriteBatch;
+		sb.Begin();
+		Viewport vp = Manager.GraphicsDevice.Viewport;
+
+		int menuOffset = 0;
+		if (transition < 0) {
+			menuOffset = (int)(Math.Pow((double)transition, 2)
+					* vp.Width * 3 / 4);
+		}
+
+		Color cfg = ((BackgroundScreen)Manager.Screens[0]).HueFG;
+		_c3.R = cfg.R;
+		_c3.G = cfg.G;
+		_c3.B = cfg.B;
+
+		// fade in menu
+		if (0 < transition) {
+			float alpha = 1 - (float)Math.Pow((double)transition, 2);
+			_c1.A = (byte)(alpha * 255);
+			_c2.A = (byte)(alpha * 255);
+			_c3.A = (byte)(alpha * 255);
+		} else {
+			_c1.A = 255;
+			_c2.A = 255;
+			_c3.A = 255;
+		}
+
+		int lsBig = (int)(Manager.LargeFont.LineSpacing * 1.2);
+
+		int opt = 0 < transition ? 0 : 3;
+		_v1.X = -menuOffset + vp.Width / 4f;
+		_v1.Y = MainMenuScreen.TITLE_Y;
+		ScreenManager.drawString(sb, Manager.SuperFont,
+				title, _v1, _c2, _c1, opt);
+
+		_v1.X = menuOffset + vp.Width / 3f;
+		_v1.Y = vp.Height * 0.3f;
+		int count = _items.Length;
+		for (int i = 0; i != count; i++) {
+			Color fill = _c2;
+			float scale = 1;
+			ScreenManager.drawString(sb, Manager.LargeFont,
+					_items[i], _v1, fill, _c1, opt, scale);
+			_v1.Y += lsBig;
+			_v1.Y += lsBig / 2;      // extra separation
+		}
+
+		if (desc1 != null) {
+			opt = 0 < transition ? 0 : 2;
+			_v1.X = menuOffset + vp.Width / 4f;
+			_v1.Y += lsBig / 2;      // extra separation
+			ScreenManager.drawString(sb, Manager.MediumFont,
+					desc1, _v1, _c2, _c1, opt);
+			if (desc2 != null) {
+				_v1.Y += lsBig / 2;
+				_v1.X += 64;
+				ScreenManager.drawString(sb, Manager.MediumFont,
+						desc2, _v1, _c2, _c1, opt);
+			}
+		}
+
+		// draw version number
+		_v1.X = menuOffset + vp.Width / 4f;
+		_v1.Y = MainMenuScreen.BTN_A_Y;
+		ScreenManager.drawString(sb, Manager.SmallFont,
+				"v 1.0", _v1, _c2, _c1, 1);
+
+
+		if (transition <= 0) {
+			BackgroundScreen bs = (BackgroundScreen)Manager.Screens[0];
+			if (btnA != null) {
+				_v1.X = MainMenuScreen.BTN_A_X;
+				_v1.Y = MainMenuScreen.BTN_A_Y;
+				sb.Draw(bs._texBtnA, _v1, Color.White);
+				_v1.X += 40;
+				ScreenManager.drawString(sb, Manager.MediumFont,
+						btnA, _v1, Color.White, Color.Black, 1);
+			}
+
+			if (btnB != null) {
+				_v1.X = MainMenuScreen.BTN_B_X;
+				_v1.Y = MainMenuScreen.BTN_B_Y;
+				sb.Draw(bs._texBtnB, _v1, Color.White);
+				_v1.X += 40;
+				ScreenManager.drawString(sb, Manager.MediumFont,
+						btnB, _v1, Color.White, Color.Black, 1);
+			}
+
+			if (btnX != null) {
+				_v1.X = MainMenuScreen.BTN_X_X;
+				_v1.Y = MainMenuScreen.BTN_X_Y;
+				sb.Draw(bs._texBtnX, _v1, Color.White);
+				_v1.X += 40;
+				ScreenManager.drawString(sb, Manager.MediumFont,
+						btnX, _v1, _c3, Color.Black, 1);
+			}
+		}
+		sb.End();
+	}
+
+	public override void onBeginTransitionIn()
+	{
+		Enabled = true;
+		Visible = true;
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(1);
+	}
+
+	public override void onEndTransitionOut()
+	{
+		Enabled = false;
+		Visible = false;
+	}
+
+	public void onSelectedIndexChanged(int oldSelectedIndex)
+	{
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(4);
+	}
+
+	public void onAction()
+	{
+	}
+}
