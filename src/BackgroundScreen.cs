@@ -66,7 +66,7 @@ public class BackgroundScreen : Screen
         var pos = new Vector2();
         Manager.GraphicsDevice.Clear(Color.Black);
         var sb = Manager.SpriteBatch;
-        sb.Begin(SpriteBlendMode.Additive);
+        sb.Begin(SpriteSortMode.Deferred, BlendState.Additive);
         {
             var x   = 39.375f * (8 + _bg._x);
             var y   = 39.375f * (8 - _bg._y);

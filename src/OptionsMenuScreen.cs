@@ -17,7 +17,7 @@ public class OptionsMenuScreen : Screen, MenuHandler
         if (Visible)
         {
             _mm.input(Manager.InputManager);
-            if (Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_B))
+            if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_B))
             {
                 Manager.Remove(this, 10);
             }
@@ -25,8 +25,8 @@ public class OptionsMenuScreen : Screen, MenuHandler
         else
         {
             if (
-                Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_B) ||
-                Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_START) )
+                Manager.InputManager.isKeyDownEvent(InputManager.KEY_B) ||
+                Manager.InputManager.isKeyDownEvent(InputManager.KEY_START) )
             {
                 Visible = true;
             }

@@ -20,7 +20,7 @@ public class PauseMenuScreen : Screen, MenuHandler
         if (Visible)
         {
             _mm.input(Manager.InputManager);
-            if ( Manager.InputManager.isKeyDownEvent( InputManager.BUTTON_B ) )
+            if ( Manager.InputManager.isKeyDownEvent( InputManager.KEY_B ) )
             {
                 Manager.Remove( this, 10 );
                 MediaPlayer.Resume();

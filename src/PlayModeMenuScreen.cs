@@ -21,16 +21,16 @@ public class PlayModeMenuScreen : Screen, MenuHandler
         if (Visible)
         {
             _mm.input(Manager.InputManager);
-            if (_mm.SelectedIndex < 4 && Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_RIGHT))
+            if (_mm.SelectedIndex < 4 && Manager.InputManager.isKeyDownEvent(InputManager.KEY_RIGHT))
             {
                 _mm.selectIndex(_mm.SelectedIndex + 4);
             }
             else
-            if (4 <= _mm.SelectedIndex && Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_LEFT))
+            if (4 <= _mm.SelectedIndex && Manager.InputManager.isKeyDownEvent(InputManager.KEY_LEFT))
             {
                 _mm.selectIndex(_mm.SelectedIndex - 4);
             }
-            if (Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_B))
+            if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_B))
             {
                 Manager.Remove(this, 10);
             }

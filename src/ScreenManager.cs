@@ -171,7 +171,7 @@ public class ScreenManager : DrawableGameComponent
         else
             _screens.Remove(screen);
     }
-    public static void drawString(SpriteBatch sb, SpriteFont font, string s, Vector2 pos, Color fill, Color stroke, int width, float scale)
+    public static void drawString(SpriteBatch sb, SpriteFont font, string s, Vector2 pos, Color fill, Color stroke, int width, float scale = 1)
     {
         if (width != 0)
         {

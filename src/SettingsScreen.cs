@@ -26,17 +26,17 @@ public class SettingsScreen : Screen, MenuHandler
         }
         int delta = 0;
         _mm.input(Manager.InputManager);
-        if (Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_B))
+        if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_B))
         {
             Manager.Remove(this, 10);
         }
         else
-        if (Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_RIGHT) || Manager.InputManager.isKeyRepeatEvent(InputManager.BUTTON_RIGHT))
+        if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_RIGHT) || Manager.InputManager.isKeyRepeatEvent(InputManager.KEY_RIGHT))
         {
             delta = 1;
         }
         else
-        if (Manager.InputManager.isKeyDownEvent(InputManager.BUTTON_LEFT) || Manager.InputManager.isKeyRepeatEvent(InputManager.BUTTON_LEFT))
+        if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_LEFT) || Manager.InputManager.isKeyRepeatEvent(InputManager.KEY_LEFT))
         {
             delta = -1;
         }

@@ -437,9 +437,9 @@ public class GameplayScreen : Screen
         if (Enabled == false) return;
 
         /* draw the board */
-        sb.Begin(SpriteBlendMode.AlphaBlend,
-                 SpriteSortMode.Immediate,
-                 SaveStateMode.SaveState,
+        sb.Begin(SpriteSortMode.Immediate,
+                 BlendState.AlphaBlend,
+                 null, null, null, null,
                  Matrix.CreateTranslation(BOARD_X, BOARD_Y, 0));
         drawBoardBlocks();
         sb.End();
@@ -448,9 +448,9 @@ public class GameplayScreen : Screen
         int offset = (CtrxEngine.BOARD_HEIGHT - CtrxEngine.PREVIEW_HEIGHT) * (315 / CtrxEngine.BOARD_HEIGHT);
 
         /* draw the preview */
-        sb.Begin(SpriteBlendMode.AlphaBlend,
-                 SpriteSortMode.Immediate,
-                 SaveStateMode.SaveState,
+        sb.Begin(SpriteSortMode.Immediate,
+                 BlendState.AlphaBlend,
+                 null, null, null, null,
                  Matrix.CreateTranslation(PREVIEW_X - offset, PREVIEW_Y - offset, 0));
         drawPreviewBlocks();
         sb.End();

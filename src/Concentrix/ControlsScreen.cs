@@ -29,7 +29,7 @@ public class ControlsScreen : Screen, MenuHandler
 		{
 			_mm.input(Manager.InputManager);
 
-			if (Manager.InputManager.isKeyDownEvent(InputManager.B))
+			if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_B))
 			{
 				Manager.Remove(this, 10);
 			}

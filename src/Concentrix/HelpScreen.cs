@@ -311,12 +311,12 @@ public class HelpScreen : Screen, MenuHandler
 
 		if (transition == 0)
 		{
-			spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState, Matrix.CreateTranslation(317, 53, 0));
+			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Matrix.CreateTranslation(317, 53, 0));
 			gameplayScreen.drawBoardBlocks();
 			spriteBatch.End();
 
 			int previewOffset = (CtrxEngine.BOARD_HEIGHT - CtrxEngine.PREVIEW_HEIGHT) * (315 / CtrxEngine.BOARD_HEIGHT);
-			spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState, Matrix.CreateTranslation(898 - previewOffset, 30 - previewOffset, 0));
+			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Matrix.CreateTranslation(898 - previewOffset, 30 - previewOffset, 0));
 			gameplayScreen.drawPreviewBlocks();
 			spriteBatch.End();
 		}

@@ -33,15 +33,15 @@ public class UpsellScreen : Screen, MenuHandler
 		{
 			_mm.input(Manager.InputManager);
 
-			if (Manager.InputManager.isKeyDownEvent(InputManager.A))
+			if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_A))
 			{
 				Manager.Game.Exit();
 			}
-			else if (Manager.InputManager.isKeyDownEvent(InputManager.B))
+			else if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_B))
 			{
 				Manager.Remove(this, 10);
 			}
-			else if (Manager.InputManager.isKeyDownEvent(InputManager.X))
+			else if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_X))
 			{
 				int playerIndex = Manager.InputManager.getLastX();
 				if (XnaUtils.canPlayerPurchaseContent((PlayerIndex)playerIndex))
@@ -183,10 +183,10 @@ public class UpsellScreen : Screen, MenuHandler
 				float s = (float)Math.Sin(elapsedSeconds / 1000f * 2.0f * Math.PI);
 				Color c = (s < 0 ? Color.Black : Color.White);
 
-				Color Color = Color.Lerp(_c3, c, Math.Abs(s) * 0.25f);
+				Color fill = Color.Lerp(_c3, c, Math.Abs(s) * 0.25f);
 
 				ScreenManager.drawString(sb, Manager.MediumFont, market, _v1,
-					Color, Color.Black, 1, 1.0f);
+					fill, Color.Black, 1, 1.0f);
 			}
 		}
 

@@ -46,11 +46,11 @@ public class CantBuyScreen : Screen, MenuHandler
 	{
 		if (Visible) {
 			_mm.input(Manager.InputManager);
-			if (Manager.InputManager.isKeyDownEvent(Key.Back_p1)) {
+			if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_B)) {
 				Manager.Remove(this, 10);
 				_dismissing = true;
 			}
-			else if (Manager.InputManager.isKeyDownEvent(Key.X_p1)) {
+			else if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_X)) {
 				Guide.ShowSignIn(1, false);
 			}
 		}

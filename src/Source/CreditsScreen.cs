@@ -30,7 +30,7 @@ public class CreditsScreen : Screen, MenuHandler
 	{
 		if (Visible) {
 			_mm.input(Manager.InputManager);
-			if (Manager.InputManager.isKeyDownEvent(Key.Back_p1)) {
+			if (Manager.InputManager.isKeyDownEvent(InputManager.KEY_B)) {
 				Manager.Remove(this, 10);
 			}
 		}
