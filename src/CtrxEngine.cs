@@ -336,15 +336,18 @@ public class CtrxEngine
         return (x + 1) % BOARD_WIDTH;
     }
 
+    /// <summary>
+    /// Moves the piece a column counter-clockwise: leftward at the top, where it appears.
+    /// </summary>
     public void playerMoveLeft()
     {
-        if (movePiece(0, -1))
+        if (movePiece(0, 1))
             _sound[SOUND_MOVE] = true;
     }
 
     public void playerMoveRight()
     {
-        if (movePiece(0, 1))
+        if (movePiece(0, -1))
             _sound[SOUND_MOVE] = true;
     }
 

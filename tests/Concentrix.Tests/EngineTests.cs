@@ -57,8 +57,8 @@ public class EngineTests
         frames(ge, 15);
         Assert.True(marked(ge, 13, 1, 13, 2, 13, 3));
 
-        ge.playerMoveLeft();
-        ge.playerMoveLeft();
+        ge.playerMoveRight();
+        ge.playerMoveRight();
         Assert.True(ge.isSound(CtrxEngine.SOUND_MOVE));
         Assert.True(marked(ge, 13, 7, 13, 0, 13, 1));
         Assert.Equal(-1, ge.getBlockType(13, 3));

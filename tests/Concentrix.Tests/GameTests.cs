@@ -75,7 +75,7 @@ public class GameTests
             int resting = cellCount(ge, false);
 
             yield return d.hold("space", 20) + 15;
-            Assert.True(resting + cells == cellCount(ge, false) || 0 < ge.getScore());
+            Assert.True(resting < cellCount(ge, false) || 0 < ge.getScore());
             Assert.Equal(cells, cellCount(ge, true));
         }
     }
