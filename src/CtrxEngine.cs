@@ -382,7 +382,7 @@ public class CtrxEngine
     }
 
     /// <summary>
-    /// Blocks a level's goal asks for: blocks in the match modes, rings in QuarTrix and TriTrix.
+    /// What a level's goal asks for: 25 blocks in the match modes, 5 rings in QuarTrix and TriTrix.
     /// </summary>
     private int getGoal()
     {
