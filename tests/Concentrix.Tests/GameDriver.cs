@@ -4,12 +4,15 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 
 /// <summary>
 /// Runs the real game, under Xvfb, with a script that presses keys through xdotool, as a
 /// player does, and looks at the screen stack. The script yields the frames to wait once its
-/// keys are pressed. A key goes down or up once a drawn frame, as the game takes keys once a
-/// drawn frame too however many frames it updates in between.
+/// keys are pressed, or a cap from until(). A key goes down or up once a drawn frame, as the
+/// game takes keys once a drawn frame too however many frames it updates in between, and only
+/// once the game has seen the key before it, however late the X server hands it on. While the
+/// game may see a key down, a drawn frame updates once, so that no slow frame repeats the key.
 /// </summary>
 public class GameDriver : DrawableGameComponent
 {
@@ -22,7 +25,12 @@ public class GameDriver : DrawableGameComponent
     private int _wait;
     private int _frame;
     private int _due;
-    private Queue<KeyValuePair<string, int>> _keys = new Queue<KeyValuePair<string, int>>();
+    private Queue<(string name, bool down, int frames)> _keys = new Queue<(string, bool, int)>();
+    private Keys _key;
+    private bool _keyDown;
+    private int _sent;
+    private Func<bool> _until;
+    private TimeSpan _maxElapsed;
     private Exception _error;
 
     /// <summary>
@@ -30,7 +38,10 @@ public class GameDriver : DrawableGameComponent
     /// </summary>
     public bool Finished;
 
-    public GameDriver(Concentrix.Game game) : base(game) { }
+    public GameDriver(Concentrix.Game game) : base(game)
+    {
+        _maxElapsed = game.MaxElapsedTime;
+    }
 
     /// <summary>
     /// Starts a game, runs the script on it and rethrows what it threw.
@@ -69,28 +80,54 @@ public class GameDriver : DrawableGameComponent
     /// </summary>
     public int hold(string key, int frames)
     {
-        _keys.Enqueue(new KeyValuePair<string, int>("keydown " + key, frames));
-        _keys.Enqueue(new KeyValuePair<string, int>("keyup " + key, 0));
+        _keys.Enqueue((key, true, frames));
+        _keys.Enqueue((key, false, 0));
         return 15;
+    }
+
+    /// <summary>
+    /// Waits, once the keys are pressed, until the state holds, checked every frame, but at
+    /// most the cap's frames; the script asserts the state after.
+    /// </summary>
+    public int until(Func<bool> state, int cap = 900)
+    {
+        _until = state;
+        return cap;
+    }
+
+    /// <summary>
+    /// True once the game sees the last key as it was sent, or when a generous cap has passed.
+    /// </summary>
+    private bool taken()
+    {
+        return Keyboard.GetState().IsKeyDown(_key) == _keyDown || _sent + 300 < _frame;
     }
 
     public override void Draw(GameTime gameTime)
     {
-        if (_keys.Count == 0 || _frame < _due)
-            return;
+        if (_keys.Count != 0 && _due <= _frame && taken())
+        {
+            var key = _keys.Dequeue();
+            Process.Start("xdotool", (key.down ? "keydown " : "keyup ") + key.name).WaitForExit();
+            _key = key.name == "Return" ? Keys.Enter : Enum.Parse<Keys>(key.name, true);
+            _keyDown = key.down;
+            _sent = _frame;
+            _due = _frame + key.frames;
+        }
 
-        var key = _keys.Dequeue();
-        Process.Start("xdotool", key.Key).WaitForExit();
-        _due = _frame + key.Value;
+        Game.MaxElapsedTime = _keyDown || !taken() ? Game.TargetElapsedTime : _maxElapsed;
     }
 
     public override void Update(GameTime gameTime)
     {
         ++_frame;
 
-        if (_keys.Count != 0 || _frame < _due || 0 < --_wait)
+        if (_keys.Count != 0 || _frame < _due || !taken())
+            return;
+        if (0 < --_wait && (_until == null || !_until()))
             return;
 
+        _until = null;
         try
         {
             if (_script.MoveNext())

@@ -23,13 +23,18 @@ public class GameTests
     }
 
     /// <summary>
-    /// Lays 27 blocks of one colour that the next landing destroys, clearing a match level.
+    /// Lays 27 blocks of one colour that the next landing destroys, clearing a match level,
+    /// slams the piece and waits for the next level.
     /// </summary>
-    static void layLevelClear(CtrxEngine ge)
+    static int clearLevel(GameDriver d)
     {
+        var ge = d.Engine;
+        int next = ge.getLevel() + 1;
         for (int y = 0; y != 9; ++y)
             for (int x = 5; x != 8; ++x)
                 ge.setBlockType(y, x, 5);
+        d.hold("space", 20);
+        return d.until(() => ge.getLevel() == next);
     }
 
     [Fact]
@@ -59,6 +64,7 @@ public class GameTests
         GameDriver.run(steps);
         IEnumerable<int> steps(GameDriver d)
         {
+            d.Engine.setRandomSeed(1);
             yield return 10;
             yield return d.type("a");
             var keys = new List<string>();
@@ -74,7 +80,8 @@ public class GameTests
             Assert.Equal(cells, cellCount(ge, true));
             int resting = cellCount(ge, false);
 
-            yield return d.hold("space", 20) + 15;
+            d.hold("space", 20);
+            yield return d.until(() => (resting < cellCount(ge, false) || 0 < ge.getScore()) && cellCount(ge, true) == cells);
             Assert.True(resting < cellCount(ge, false) || 0 < ge.getScore());
             Assert.Equal(cells, cellCount(ge, true));
         }
@@ -155,7 +162,7 @@ public class GameTests
             Assert.True(d.Engine.isPlayModeBlock());
             Assert.Contains(Enumerable.Range(0, 8), x => d.Engine.isBlockMarked(CtrxEngine.MARK_MISC, CtrxEngine.BOARD_HEIGHT - 4, x));
             int color = d.Engine.getBlockType(1, 4);
-            yield return 3;
+            yield return d.until(() => color != d.Engine.getBlockType(1, 4));
             Assert.NotEqual(color, d.Engine.getBlockType(1, 4));
 
             yield return d.type("a");
@@ -250,11 +257,8 @@ public class GameTests
         {
             yield return 10;
             yield return d.type("a", "a");
-            for (int level = 0; level != 2; ++level)
-            {
-                layLevelClear(d.Engine);
-                yield return d.hold("space", 20) + 75;
-            }
+            yield return clearLevel(d);
+            yield return clearLevel(d);
             Assert.Equal(2, d.Engine.getLevel());
             int frame = d.Engine.getFrame();
             yield return 10;
@@ -269,10 +273,8 @@ public class GameTests
             yield return 10;
             Assert.True(frame < d.Engine.getFrame());
 
-            layLevelClear(d.Engine);
-            yield return d.hold("space", 20) + 75;
-            layLevelClear(d.Engine);
-            yield return d.hold("space", 20) + 75;
+            yield return clearLevel(d);
+            yield return clearLevel(d);
             yield return d.type("b");
             Assert.IsType<MainMenuScreen>(d.Top);
         }
@@ -323,10 +325,7 @@ public class GameTests
             yield return 10;
             yield return d.type("a", "a");
             for (int level = 0; level != 3; ++level)
-            {
-                layLevelClear(d.Engine);
-                yield return d.hold("space", 20) + 75;
-            }
+                yield return clearLevel(d);
             Assert.Equal(3, d.Engine.getLevel());
             int frame = d.Engine.getFrame();
             yield return 10;
@@ -347,13 +346,13 @@ public class GameTests
             int song = d.Gameplay._songIdx;
             Assert.InRange(song, 0, 1);
             Assert.Equal(MediaState.Playing, MediaPlayer.State);
-            yield return 150;
+            yield return d.until(() => d.Gameplay._songIdx != song);
             Assert.Equal(1 - song, d.Gameplay._songIdx);
 
             yield return d.type("a", "a");
             song = d.Gameplay._songIdx;
             Assert.InRange(song, 2, 11);
-            yield return 150;
+            yield return d.until(() => d.Gameplay._songIdx != song);
             Assert.InRange(d.Gameplay._songIdx, 2, 11);
             Assert.NotEqual(song, d.Gameplay._songIdx);
         }
