@@ -116,6 +116,7 @@ public class GameTests
             Assert.Same(d.Gameplay, d.Top);
             Assert.True(d.Engine.isBlockMarked(CtrxEngine.MARK_MISC, 12, 1));
             Assert.True(2 <= d.Gameplay._songIdx);
+            yield return d.until(() => MediaPlayer.State == MediaState.Playing);
             Assert.Equal(MediaState.Playing, MediaPlayer.State);
         }
     }
@@ -142,6 +143,7 @@ public class GameTests
             Assert.IsType<ControlsScreen>(d.Top);
             yield return d.type("b", "Down", "a", "Right");
             Assert.IsType<SettingsScreen>(d.Top);
+            yield return d.until(() => MediaPlayer.State == MediaState.Playing);
             Assert.Equal(MediaState.Playing, MediaPlayer.State);
 
             yield return d.type("b", "Down", "a");
@@ -207,6 +209,7 @@ public class GameTests
             Assert.Equal(0, SettingsScreen._volMusic);
             Assert.Equal(MediaState.Stopped, MediaPlayer.State);
             yield return d.type("Right");
+            yield return d.until(() => MediaPlayer.State == MediaState.Playing);
             Assert.Equal(MediaState.Playing, MediaPlayer.State);
 
             yield return d.type("Down", "Left");
@@ -345,6 +348,7 @@ public class GameTests
             yield return 10;
             int song = d.Gameplay._songIdx;
             Assert.InRange(song, 0, 1);
+            yield return d.until(() => MediaPlayer.State == MediaState.Playing);
             Assert.Equal(MediaState.Playing, MediaPlayer.State);
             yield return d.until(() => d.Gameplay._songIdx != song);
             Assert.Equal(1 - song, d.Gameplay._songIdx);
