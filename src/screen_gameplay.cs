@@ -309,14 +309,14 @@ public class GameplayScreen : Screen
                 _ge.playerRotateRight();
             }
 
-            if ((im.isKeyDownEvent(BORDER_OFFSET) && im.isKeyDown(13) == false) ||
-                (im.isKeyDownEvent(13) && im.isKeyDown(BORDER_OFFSET) == false))
+            if ((im.isKeyDownEvent(InputManager.KEY_LT) && im.isKeyDown(13) == false) ||
+                (im.isKeyDownEvent(13) && im.isKeyDown(InputManager.KEY_LT) == false))
             {
                 _ge.playerSlamBegin();
             }
 
-            if ((im.isKeyUpEvent(BORDER_OFFSET) && im.isKeyDown(13) == false) ||
-                (im.isKeyUpEvent(13) && im.isKeyDown(BORDER_OFFSET) == false))
+            if ((im.isKeyUpEvent(InputManager.KEY_LT) && im.isKeyDown(13) == false) ||
+                (im.isKeyUpEvent(13) && im.isKeyDown(InputManager.KEY_LT) == false))
             {
                 _ge.playerSlamEnd();
             }
@@ -339,7 +339,7 @@ public class GameplayScreen : Screen
             {
                 /* main menu */
                 _paused = false;
-                Manager.Remove(Manager.Screens[Manager.Screens.Length - 1], 0);
+                Manager.Remove(Manager.Screens[Manager.Screens.Length - 2], 0);
                 Manager.Remove(this, 10);
             }
             else if (im.isKeyDownEvent(6))

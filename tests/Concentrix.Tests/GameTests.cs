@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
@@ -84,6 +85,33 @@ public class GameTests
             yield return d.until(() => (resting < cellCount(ge, false) || 0 < ge.getScore()) && cellCount(ge, true) == cells);
             Assert.True(resting < cellCount(ge, false) || 0 < ge.getScore());
             Assert.Equal(cells, cellCount(ge, true));
+        }
+    }
+
+    [Fact]
+    public void ClearTrixGameOverGoesBackToTheMenuWithTheMenusKeyRepeat()
+    {
+        GameDriver.run(steps);
+        static IEnumerable<int> steps(GameDriver d)
+        {
+            var repeatDelay = typeof(InputManager).GetField("_drep", BindingFlags.NonPublic | BindingFlags.Instance);
+            yield return 10;
+            object menuDelay = repeatDelay.GetValue(d.Manager.InputManager);
+            yield return d.type("a", "Right", "Down", "Down", "Down", "a");
+            var ge = d.Engine;
+            Assert.True(ge.isPlayModePill());
+            Assert.NotEqual(menuDelay, repeatDelay.GetValue(d.Manager.InputManager));
+
+            /* two colours that no dyad has, alternating, fill all but the piece */
+            for (int y = 0; y != CtrxEngine.BOARD_HEIGHT; ++y)
+                for (int x = 0; x != CtrxEngine.BOARD_WIDTH; ++x)
+                    if (!ge.isBlockMarked(CtrxEngine.MARK_MISC, y, x))
+                        ge.setBlockType(y, x, 3 + (x + y) % 2);
+            yield return d.until(() => ge.isDone());
+            yield return d.type("b");
+            yield return d.until(() => d.Screens.Length == 2);
+            Assert.IsType<MainMenuScreen>(d.Top);
+            Assert.Equal(menuDelay, repeatDelay.GetValue(d.Manager.InputManager));
         }
     }
 
