@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 
 /// <summary>
 /// Runs the real game, under Xvfb, with a script that presses keys through xdotool, as a
@@ -54,6 +55,10 @@ public class GameDriver : DrawableGameComponent
         d._script = script(d).GetEnumerator();
         game.Components.Add(d);
         game.Run();
+        /* a kept game's songs keep their sound sources, of which all games have 256 */
+        MediaPlayer.Stop();
+        foreach (var song in d.Gameplay._song)
+            song.Dispose();
         if (d._error != null)
             ExceptionDispatchInfo.Capture(d._error).Throw();
         return d;
