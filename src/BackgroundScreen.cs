@@ -19,7 +19,7 @@ public class BackgroundScreen : Screen
     {
         if (s == 0) return new Color(v, v, v);
         h /= 60;
-        int f = (int)Math.Floor((double)h);
+        int f = (int)Math.Floor(h);
         float p = v * (1 - s),
               q = v * (1 - s * (h - f)),
               t = v * (1 - s * (1 - (h - f)));

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
-//changetype CantBuyScreen extends Screen
 /// <summary>
 /// Start the trial mode marketplace or present a Sign In dialog.
 /// When started this screen stays visible until whatever dialog we
@@ -94,7 +93,7 @@ public class CantBuyScreen : Screen, MenuHandler
 
 		int menuOffset = 0;
 		if (transition < 0) {
-			menuOffset = (int)(Math.Pow((double)transition, 2)
+			menuOffset = (int)(Math.Pow(transition, 2)
 					* vp.Width * 3 / 4);
 		}
 
@@ -105,7 +104,7 @@ public class CantBuyScreen : Screen, MenuHandler
 
 		// fade in menu
 		if (0 < transition) {
-			float alpha = 1 - (float)Math.Pow((double)transition, 2);
+			float alpha = 1 - (float)Math.Pow(transition, 2);
 			_c1.A = (byte)(alpha * 255);
 			_c2.A = (byte)(alpha * 255);
 			_c3.A = (byte)(alpha * 255);

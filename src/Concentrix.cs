@@ -38,8 +38,6 @@ namespace Concentrix
         {
             _sm = new ScreenManager(this);
             Components.Add(_sm);
-            int width = this.Window.ClientBounds.Width;
-            int height = this.Window.ClientBounds.Height;
             base.Initialize();
         }
         protected override void LoadContent()

@@ -82,10 +82,6 @@ public class ControlsScreen : Screen, MenuHandler
 			_c3.A = 255;
 		}
 
-		float seconds = ((float)(Manager.Frame % 30) / 30f);
-		double radians = seconds * 2.0f * Math.PI;
-		double sine = Math.Sin(radians);
-		
 		int ta = transition > 0 ? 0 : 3;
 
 		_v1.X = -adj + vp.Width / 4f;

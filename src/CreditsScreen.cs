@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-//changetype CreditsScreen extends Screen
 /// <summary>
 /// The CreditsScreen
 /// </summary>
@@ -57,7 +56,7 @@ public class CreditsScreen : Screen, MenuHandler
 
 		int menuOffset = 0;
 		if (transition < 0) {
-			menuOffset = (int)(Math.Pow((double)transition, 2)
+			menuOffset = (int)(Math.Pow(transition, 2)
 					* vp.Width * 3 / 4);
 		}
 
@@ -68,7 +67,7 @@ public class CreditsScreen : Screen, MenuHandler
 
 		// fade in menu
 		if (0 < transition) {
-			float alpha = 1 - (float)Math.Pow((double)transition, 2);
+			float alpha = 1 - (float)Math.Pow(transition, 2);
 			_c1.A = (byte)(alpha * 255);
 			_c2.A = (byte)(alpha * 255);
 			_c3.A = (byte)(alpha * 255);

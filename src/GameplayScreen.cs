@@ -733,7 +733,7 @@ public class GameplayScreen : Screen
         /* virus blending, hacky :( */
         if (btype == CtrxEngine.BLOCK_TYPE_VIRUS && !delete)
         {
-            float f1 = (_ge.getFrame() % 60) / (float)60;
+            float f1 = (_ge.getFrame() % 60) / 60f;
             float f2 = (float)(Math.Sin((f1) * 2 * Math.PI));
             Color c2 = f2 < 0 ? Color.Black : Color.White;
             c = Color.Lerp(_clut[bcolor], c2, (float)(Math.Abs(f2) / 3.0));

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-//changetype MainMenuScreen extends Screen
 /// <summary>
 /// The MainMenuScreen
 /// </summary>
@@ -78,7 +77,7 @@ public class MainMenuScreen : Screen, MenuHandler
 
 		int menuOffset = 0;
 		if (transition < 0) {
-			menuOffset = (int)(Math.Pow((double)transition, 2)
+			menuOffset = (int)(Math.Pow(transition, 2)
 					* vp.Width * 3 / 4);
 		}
 
@@ -89,7 +88,7 @@ public class MainMenuScreen : Screen, MenuHandler
 
 		// fade in menu
 		if (0 < transition) {
-			float alpha = 1 - (float)Math.Pow((double)transition, 2);
+			float alpha = 1 - (float)Math.Pow(transition, 2);
 			_c1.A = (byte)(alpha * 255);
 			_c2.A = (byte)(alpha * 255);
 			_c3.A = (byte)(alpha * 255);

@@ -41,8 +41,7 @@ public class PauseMenuScreen : Screen, MenuHandler
         Visible = true;
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
         gs.playSoundEffect(1);
-        var set = (Manager.Screens[Manager.Screens.Length-1] as PauseMenuScreen) != null;
-        if (set)
+        if (Manager.Screens[Manager.Screens.Length-1] is PauseMenuScreen)
             MediaPlayer.Pause();
     }
     public override void onEndTransitionIn()

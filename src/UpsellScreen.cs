@@ -102,10 +102,6 @@ public class UpsellScreen : Screen, MenuHandler
 			_c3.A = 255;
 		}
 
-		float seconds = ((float)(Manager.Frame % 30) / 30f);
-		double radians = seconds * 2.0f * Math.PI;
-		double sine = Math.Sin(radians);
-
 		int inc = (int)(1.2 * Manager.LargeFont.LineSpacing);
 		int ta = transition > 0 ? 0 : 3;
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 
-//changetype XnaUtils extends object
 /// <summary>
 /// Methods that should have been included in XNA.
 /// </summary>
