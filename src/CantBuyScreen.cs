@@ -184,7 +184,7 @@ public class CantBuyScreen : Screen, MenuHandler
 	{
 		Enabled = true;
 		Visible = true;
-		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(1);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(MainMenuScreen.SND_SCREEN);
 	}
 
 	public override void onEndTransitionOut()
@@ -195,7 +195,7 @@ public class CantBuyScreen : Screen, MenuHandler
 
 	public void onSelectedIndexChanged(int oldSelectedIndex)
 	{
-		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(4);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
 	}
 
 	public void onAction()

@@ -40,9 +40,7 @@ public class ControlsScreen : Screen, MenuHandler
 	{
 		if (!(Manager.Screens[Manager.Screens.Length - 2] is PauseMenuScreen))
 		{
-			Concentrix.Game g = (Concentrix.Game)Manager.Game;
-			GameplayScreen gameplayScreen = g._gameplayScreen;
-			gameplayScreen.playSong(false);
+			((Concentrix.Game)Manager.Game)._gameplayScreen.playSong(false);
 		}
 	}
 
@@ -85,15 +83,15 @@ public class ControlsScreen : Screen, MenuHandler
 		int ta = transition > 0 ? 0 : 3;
 
 		_v1.X = -adj + vp.Width / 4f;
-		_v1.Y = 48;
+		_v1.Y = MainMenuScreen.TITLE_Y;
 		ScreenManager.drawString(sb, Manager.SuperFont, header, _v1, _c2, _c1, ta, 1.0f);
 
 		if (transition <= 0)
 		{
 			if (cancel != null)
 			{
-				_v1.X = 640;
-				_v1.Y = 616;
+				_v1.X = MainMenuScreen.BTN_A_X;
+				_v1.Y = MainMenuScreen.BTN_A_Y;
 
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnA, _v1, Color.White);
 				_v1.X += 40;
@@ -103,8 +101,8 @@ public class ControlsScreen : Screen, MenuHandler
 
 			if (confirm != null)
 			{
-				_v1.X = 853;
-				_v1.Y = 616;
+				_v1.X = MainMenuScreen.BTN_B_X;
+				_v1.Y = MainMenuScreen.BTN_B_Y;
 
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnB, _v1, Color.White);
 				_v1.X += 40;
@@ -125,9 +123,7 @@ public class ControlsScreen : Screen, MenuHandler
 		Enabled = true;
 		Visible = true;
 
-		Concentrix.Game g = (Concentrix.Game)Manager.Game;
-		GameplayScreen gameplayScreen = g._gameplayScreen;
-		gameplayScreen.playSoundEffect(1);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(MainMenuScreen.SND_SCREEN);
 	}
 
 	public override void onEndTransitionOut()
@@ -138,10 +134,7 @@ public class ControlsScreen : Screen, MenuHandler
 
 	public void onSelectedIndexChanged(int oldSelectedIndex)
 	{
-		Concentrix.Game g = (Concentrix.Game)Manager.Game;
-		GameplayScreen gameplayScreen = g._gameplayScreen;
-
-		gameplayScreen.playSoundEffect(4);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
 	}
 
 	public void onAction()

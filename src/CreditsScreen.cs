@@ -154,7 +154,7 @@ public class CreditsScreen : Screen, MenuHandler
 	{
 		Enabled = true;
 		Visible = true;
-		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(1);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(MainMenuScreen.SND_SCREEN);
 	}
 
 	public override void onEndTransitionOut()
@@ -165,7 +165,7 @@ public class CreditsScreen : Screen, MenuHandler
 
 	public void onSelectedIndexChanged(int oldSelectedIndex)
 	{
-		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(4);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
 	}
 
 	public void onAction()

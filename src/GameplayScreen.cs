@@ -281,7 +281,7 @@ public class GameplayScreen : Screen
         if (_ge.isStateGameOver() == false && demo == false)
         {
             /* no demo */
-            if (im.isKeyDownEvent(8) ||
+            if (im.isKeyDownEvent(InputManager.KEY_START) ||
                 (im.getControllingIndex() != -1 && im.isConnected(im.getControllingIndex()) == false))
             {
                 /* add CR paused */
@@ -289,34 +289,34 @@ public class GameplayScreen : Screen
             }
 
             /* input for the gameplay */
-            if (im.isKeyDownEvent(0) || im.isKeyRepeatEvent(0))
+            if (im.isKeyDownEvent(InputManager.KEY_LEFT) || im.isKeyRepeatEvent(InputManager.KEY_LEFT))
             {
                 _ge.playerMoveLeft();
             }
 
-            if (im.isKeyDownEvent(1) || im.isKeyRepeatEvent(1))
+            if (im.isKeyDownEvent(InputManager.KEY_RIGHT) || im.isKeyRepeatEvent(InputManager.KEY_RIGHT))
             {
                 _ge.playerMoveRight();
             }
 
-            if (im.isKeyDownEvent(10) || im.isKeyDownEvent(4))
+            if (im.isKeyDownEvent(InputManager.KEY_LB) || im.isKeyDownEvent(InputManager.KEY_A))
             {
                 _ge.playerRotateLeft();
             }
 
-            if (im.isKeyDownEvent(11) || im.isKeyDownEvent(5))
+            if (im.isKeyDownEvent(InputManager.KEY_RB) || im.isKeyDownEvent(InputManager.KEY_B))
             {
                 _ge.playerRotateRight();
             }
 
-            if ((im.isKeyDownEvent(InputManager.KEY_LT) && im.isKeyDown(13) == false) ||
-                (im.isKeyDownEvent(13) && im.isKeyDown(InputManager.KEY_LT) == false))
+            if ((im.isKeyDownEvent(InputManager.KEY_LT) && im.isKeyDown(InputManager.KEY_RT) == false) ||
+                (im.isKeyDownEvent(InputManager.KEY_RT) && im.isKeyDown(InputManager.KEY_LT) == false))
             {
                 _ge.playerSlamBegin();
             }
 
-            if ((im.isKeyUpEvent(InputManager.KEY_LT) && im.isKeyDown(13) == false) ||
-                (im.isKeyUpEvent(13) && im.isKeyDown(InputManager.KEY_LT) == false))
+            if ((im.isKeyUpEvent(InputManager.KEY_LT) && im.isKeyDown(InputManager.KEY_RT) == false) ||
+                (im.isKeyUpEvent(InputManager.KEY_RT) && im.isKeyDown(InputManager.KEY_LT) == false))
             {
                 _ge.playerSlamEnd();
             }
@@ -327,7 +327,7 @@ public class GameplayScreen : Screen
             /* clear controlling index */
             Manager.InputManager.setControllingIndex(-1);
 
-            if (im.isKeyDownEvent(4))
+            if (im.isKeyDownEvent(InputManager.KEY_A))
             {
                 /* play again */
                 _ge.newGame();
@@ -335,14 +335,14 @@ public class GameplayScreen : Screen
                 /* restore controlling index */
                 Manager.InputManager.setControllingIndex(Manager.InputManager.getLastIndex());
             }
-            else if (im.isKeyDownEvent(5))
+            else if (im.isKeyDownEvent(InputManager.KEY_B))
             {
                 /* main menu */
                 _paused = false;
                 Manager.Remove(Manager.Screens[Manager.Screens.Length - 2], 0);
                 Manager.Remove(this, 10);
             }
-            else if (im.isKeyDownEvent(6))
+            else if (im.isKeyDownEvent(InputManager.KEY_X))
             {
                 /* try to get the game */
                 if (demo)

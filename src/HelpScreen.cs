@@ -41,7 +41,7 @@ public class HelpScreen : Screen, MenuHandler
 			else if (input.isKeyDownEvent(InputManager.KEY_A) || input.isKeyDownEvent(InputManager.KEY_RIGHT) || input.isKeyRepeatEvent(InputManager.KEY_RIGHT))
 			{
 				GameplayScreen gameplayScreen = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-				gameplayScreen.playSoundEffect(1);
+				gameplayScreen.playSoundEffect(MainMenuScreen.SND_SCREEN);
 
 				_help = (_help - 1 + 1) % 3 + 1;
 				configureGameEngine();
@@ -49,7 +49,7 @@ public class HelpScreen : Screen, MenuHandler
 			else if (input.isKeyDownEvent(InputManager.KEY_LEFT) || input.isKeyRepeatEvent(InputManager.KEY_LEFT))
 			{
 				GameplayScreen gameplayScreen = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-				gameplayScreen.playSoundEffect(1);
+				gameplayScreen.playSoundEffect(MainMenuScreen.SND_SCREEN);
 
 				_help = (_help - 1 + 2) % 3 + 1;
 				configureGameEngine();
@@ -221,14 +221,14 @@ public class HelpScreen : Screen, MenuHandler
 		float maxTextWidth = 0f < transition ? 0 : 3;
 
 		_v1.X = -pixelMoveX + viewport.Width / 4f;
-		_v1.Y = 48;
+		_v1.Y = MainMenuScreen.TITLE_Y;
 		ScreenManager.drawString(spriteBatch, Manager.SuperFont, title, _v1, _c2, _c1, (int)maxTextWidth, 1f);
 
 		maxTextWidth = 0f < transition ? 0 : 2;
 
 		string nextShape = "next";
 
-		_v1.X = pixelMoveX + 898 + 55;
+		_v1.X = pixelMoveX + GameplayScreen.PREVIEW_X + 55;
 		_v1.Y = 80;
 		ScreenManager.drawString(spriteBatch, Manager.MediumFont, nextShape, _v1, _c2, _c1, (int)maxTextWidth, 1f);
 		nextShape = "shape";
@@ -239,7 +239,7 @@ public class HelpScreen : Screen, MenuHandler
 		string mode = _help == 1 ? "[ RingTrix, BlokTrix, RainTrix," : _help == 2 ? "[ QuarTrix, TriTrix ]" : "[ ClearTrix ]";
 
 		_v1.X = pixelMoveX + viewport.Width / 4f + 213;
-		_v1.Y = 48 + titleWidth * 1.5f;
+		_v1.Y = MainMenuScreen.TITLE_Y + titleWidth * 1.5f;
 
 		if (_help != 1)
 			_v1.X += 50;
@@ -272,8 +272,8 @@ public class HelpScreen : Screen, MenuHandler
 		{
 			if (next != null)
 			{
-				_v1.X = 640;
-				_v1.Y = 616;
+				_v1.X = MainMenuScreen.BTN_A_X;
+				_v1.Y = MainMenuScreen.BTN_A_Y;
 				spriteBatch.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnA, _v1, Color.White);
 
 				_v1.X += 40;
@@ -281,8 +281,8 @@ public class HelpScreen : Screen, MenuHandler
 			}
 			if (back != null)
 			{
-				_v1.X = 643 + 200 + 10;
-				_v1.Y = 616;
+				_v1.X = MainMenuScreen.BTN_B_X;
+				_v1.Y = MainMenuScreen.BTN_B_Y;
 				spriteBatch.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnB, _v1, Color.White);
 
 				_v1.X += 40;
@@ -290,8 +290,8 @@ public class HelpScreen : Screen, MenuHandler
 			}
 			if (prev != null)
 			{
-				_v1.X = 321;
-				_v1.Y = 616;
+				_v1.X = MainMenuScreen.BTN_X_X;
+				_v1.Y = MainMenuScreen.BTN_X_Y;
 				spriteBatch.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnX, _v1, Color.White);
 
 				_v1.X += 40;
@@ -311,12 +311,12 @@ public class HelpScreen : Screen, MenuHandler
 
 		if (transition == 0)
 		{
-			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Matrix.CreateTranslation(317, 53, 0));
+			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Matrix.CreateTranslation(GameplayScreen.BOARD_X, GameplayScreen.BOARD_Y, 0));
 			gameplayScreen.drawBoardBlocks();
 			spriteBatch.End();
 
 			int previewOffset = (CtrxEngine.BOARD_HEIGHT - CtrxEngine.PREVIEW_HEIGHT) * (315 / CtrxEngine.BOARD_HEIGHT);
-			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Matrix.CreateTranslation(898 - previewOffset, 30 - previewOffset, 0));
+			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Matrix.CreateTranslation(GameplayScreen.PREVIEW_X - previewOffset, GameplayScreen.PREVIEW_Y - previewOffset, 0));
 			gameplayScreen.drawPreviewBlocks();
 			spriteBatch.End();
 		}
@@ -459,7 +459,7 @@ public class HelpScreen : Screen, MenuHandler
 		Enabled = true;
 		Visible = true;
 		GameplayScreen gameplayScreen = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-		gameplayScreen.playSoundEffect(1);
+		gameplayScreen.playSoundEffect(MainMenuScreen.SND_SCREEN);
 		gameplayScreen.onBeginTransitionIn();
 
 		_help = 1;
@@ -475,7 +475,7 @@ public class HelpScreen : Screen, MenuHandler
 	public void onSelectedIndexChanged(int oldSelectedIndex)
 	{
 		GameplayScreen gameplayScreen = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-		gameplayScreen.playSoundEffect(4);
+		gameplayScreen.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
 	}
 
 	public void onAction()

@@ -114,15 +114,15 @@ public class MenuManager
     /// <param name="im"></param>
     public void input(InputManager im)
     {
-        if (im.isKeyDownEvent(2) || im.isKeyRepeatEvent(2))
+        if (im.isKeyDownEvent(InputManager.KEY_UP) || im.isKeyRepeatEvent(InputManager.KEY_UP))
         {
             selectPrevious();
         }
-        else if (im.isKeyDownEvent(3) || im.isKeyRepeatEvent(3))
+        else if (im.isKeyDownEvent(InputManager.KEY_DOWN) || im.isKeyRepeatEvent(InputManager.KEY_DOWN))
         {
             selectNext();
         }
-        else if (im.isKeyDownEvent(4))
+        else if (im.isKeyDownEvent(InputManager.KEY_A))
         {
             if (_mh != null)
             {

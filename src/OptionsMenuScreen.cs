@@ -49,7 +49,7 @@ public class OptionsMenuScreen : Screen, MenuHandler
         Enabled = true;
         Visible = true;
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-        gs.playSoundEffect(1);
+        gs.playSoundEffect(MainMenuScreen.SND_SCREEN);
     }
     public override void onEndTransitionOut()
     {
@@ -59,7 +59,7 @@ public class OptionsMenuScreen : Screen, MenuHandler
     public void onSelectedIndexChanged(int oldSelectedIndex)
     {
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-        gs.playSoundEffect(4);
+        gs.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
     }
     public void onAction()
     {

@@ -40,7 +40,7 @@ public class PauseMenuScreen : Screen, MenuHandler
         Enabled = true;
         Visible = true;
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-        gs.playSoundEffect(1);
+        gs.playSoundEffect(MainMenuScreen.SND_SCREEN);
         if (Manager.Screens[Manager.Screens.Length-1] is PauseMenuScreen)
             MediaPlayer.Pause();
     }
@@ -57,7 +57,7 @@ public class PauseMenuScreen : Screen, MenuHandler
     public void onSelectedIndexChanged(int oldSelectedIndex)
     {
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-        gs.playSoundEffect(4);
+        gs.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
     }
     public void onAction()
     {

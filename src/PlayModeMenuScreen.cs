@@ -53,7 +53,7 @@ public class PlayModeMenuScreen : Screen, MenuHandler
         Enabled = true;
         Visible = true;
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-        gs.playSoundEffect(1);
+        gs.playSoundEffect(MainMenuScreen.SND_SCREEN);
     }
     public override void onEndTransitionOut()
     {
@@ -63,7 +63,7 @@ public class PlayModeMenuScreen : Screen, MenuHandler
     public void onSelectedIndexChanged( int oldSelectedIndex )
     {
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-        gs.playSoundEffect(4);
+        gs.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
     }
     public void onAction()
     {
@@ -79,7 +79,7 @@ public class PlayModeMenuScreen : Screen, MenuHandler
         else if (item == "QuarTrix")   { ge.setPlayMode(CtrxEngine.PLAYMODE_TETRIX  ); }
         else if (item == "TriTrix")    { ge.setPlayMode(CtrxEngine.PLAYMODE_TRITRIX  ); }
         else if (item == "ClearTrix")  { ge.setPlayMode(CtrxEngine.PLAYMODE_DRTRIX  ); }
-        gs.playSoundEffect(3);
+        gs.playSoundEffect(MainMenuScreen.SND_PLAY);
         ge.newGame();
         Manager.Add(gs, 10);
         Manager.InputManager.setControllingIndex( Manager.InputManager.getLastIndex() );

@@ -61,7 +61,7 @@ public class SettingsScreen : Screen, MenuHandler
                     _volEffects += delta;
                     SoundEffect.MasterVolume = _volEffects/10.0f;
                     var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-                    gs.playSoundEffect(1);
+                    gs.playSoundEffect(MainMenuScreen.SND_SCREEN);
                 }
                 loadContent();
                 if( !music )
@@ -82,7 +82,7 @@ public class SettingsScreen : Screen, MenuHandler
         Enabled = true;
         Visible = true;
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-        gs.playSoundEffect(1);
+        gs.playSoundEffect(MainMenuScreen.SND_SCREEN);
     }
     public override void onEndTransitionOut()
     {
@@ -92,7 +92,7 @@ public class SettingsScreen : Screen, MenuHandler
     public void onSelectedIndexChanged(int oldSelectedIndex)
     {
         var gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-        gs.playSoundEffect(4);
+        gs.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
     }
     public void onAction()
     {

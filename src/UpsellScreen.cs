@@ -58,9 +58,7 @@ public class UpsellScreen : Screen, MenuHandler
 
 	public override void update(float transition)
 	{
-		Concentrix.Game g = (Concentrix.Game)Manager.Game;
-		GameplayScreen gameplayScreen = g._gameplayScreen;
-		gameplayScreen.playSong(false);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSong(false);
 	}
 
 	public override void draw(float transition)
@@ -106,7 +104,7 @@ public class UpsellScreen : Screen, MenuHandler
 		int ta = transition > 0 ? 0 : 3;
 
 		_v1.X = -adj + vp.Width / 4f;
-		_v1.Y = 48;
+		_v1.Y = MainMenuScreen.TITLE_Y;
 		_v1.X -= vp.Width / 16f;
 		ScreenManager.drawString(sb, Manager.SuperFont, header, _v1, _c2, _c1, ta, 1.0f);
 
@@ -147,8 +145,8 @@ public class UpsellScreen : Screen, MenuHandler
 		{
 			if (cancel != null)
 			{
-				_v1.X = 640;
-				_v1.Y = 616;
+				_v1.X = MainMenuScreen.BTN_A_X;
+				_v1.Y = MainMenuScreen.BTN_A_Y;
 
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnA, _v1, Color.White);
 				_v1.X += 40;
@@ -158,8 +156,8 @@ public class UpsellScreen : Screen, MenuHandler
 
 			if (confirm != null)
 			{
-				_v1.X = 853;
-				_v1.Y = 616;
+				_v1.X = MainMenuScreen.BTN_B_X;
+				_v1.Y = MainMenuScreen.BTN_B_Y;
 				
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnB, _v1, Color.White);
 				_v1.X += 40;
@@ -169,8 +167,8 @@ public class UpsellScreen : Screen, MenuHandler
 
 			if (market != null)
 			{
-				_v1.X = 321;
-				_v1.Y = 616;
+				_v1.X = MainMenuScreen.BTN_X_X;
+				_v1.Y = MainMenuScreen.BTN_X_Y;
 
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnX, _v1, Color.White);
 				_v1.X += 40;
@@ -194,9 +192,7 @@ public class UpsellScreen : Screen, MenuHandler
 		Enabled = true;
 		Visible = true;
 
-		Concentrix.Game g = (Concentrix.Game)Manager.Game;
-		GameplayScreen gameplayScreen = g._gameplayScreen;
-		gameplayScreen.playSoundEffect(1);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(MainMenuScreen.SND_SCREEN);
 	}
 
 	public override void onEndTransitionOut()
@@ -207,10 +203,7 @@ public class UpsellScreen : Screen, MenuHandler
 
 	public void onSelectedIndexChanged(int oldSelectedIndex)
 	{
-		Concentrix.Game g = (Concentrix.Game)Manager.Game;
-		GameplayScreen gameplayScreen = g._gameplayScreen;
-
-		gameplayScreen.playSoundEffect(4);
+		((Concentrix.Game)Manager.Game)._gameplayScreen.playSoundEffect(MainMenuScreen.SND_MENU_NAV);
 	}
 
 	public void onAction()
