@@ -14,9 +14,9 @@ public class CantBuyScreen : Screen, MenuHandler
 
 	private int _playerIndex = -1;
 
-	private Color _c1 = new Color(Color.Black, 255);
-	private Color _c2 = new Color(Color.White, 255);
-	private Color _c3 = new Color();
+	private Color _stroke = new Color(Color.Black, 255);
+	private Color _fill = new Color(Color.White, 255);
+	private Color _highlight = new Color();
 	private Vector2 _v1 = new Vector2();
 
 	private string[] _items = {
@@ -57,9 +57,9 @@ public class CantBuyScreen : Screen, MenuHandler
 
 	public override void update(float transition)
 	{
-		bool gs = Manager.Screens.Length == 5;
-		GameplayScreen g = ((Concentrix.Game)Manager.Game)._gameplayScreen;
-		g.playSong(gs);
+		bool isGame = Manager.Screens.Length == 5;
+		GameplayScreen gs = ((Concentrix.Game)Manager.Game)._gameplayScreen;
+		gs.playSong(isGame);
 
 		if (!Guide.IsVisible && !_dismissing) {
 			try {
@@ -98,41 +98,41 @@ public class CantBuyScreen : Screen, MenuHandler
 		}
 
 		Color cfg = ((BackgroundScreen)Manager.Screens[0]).HueFG;
-		_c3.R = cfg.R;
-		_c3.G = cfg.G;
-		_c3.B = cfg.B;
+		_highlight.R = cfg.R;
+		_highlight.G = cfg.G;
+		_highlight.B = cfg.B;
 
 		// fade in menu
 		if (0 < transition) {
 			float alpha = 1 - (float)Math.Pow(transition, 2);
-			_c1.A = (byte)(alpha * 255);
-			_c2.A = (byte)(alpha * 255);
-			_c3.A = (byte)(alpha * 255);
+			_stroke.A = (byte)(alpha * 255);
+			_fill.A = (byte)(alpha * 255);
+			_highlight.A = (byte)(alpha * 255);
 		} else {
-			_c1.A = 255;
-			_c2.A = 255;
-			_c3.A = 255;
+			_stroke.A = 255;
+			_fill.A = 255;
+			_highlight.A = 255;
 		}
 
 		int lsBig = (int)(Manager.LargeFont.LineSpacing * 1.2);
 
-		int opt = 0 < transition ? 0 : 3;
+		int strokeWidth = 0 < transition ? 0 : 3;
 		_v1.X = -menuOffset + vp.Width / 4f;
 		_v1.Y = MainMenuScreen.TITLE_Y;
 		ScreenManager.drawString(spriteBatch, Manager.SuperFont,
-				title, _v1, _c2, _c1, opt);
+				title, _v1, _fill, _stroke, strokeWidth);
 
-		opt = 0 < transition ? 0 : 2;
+		strokeWidth = 0 < transition ? 0 : 2;
 		_v1.X = menuOffset + vp.Width / 3f;
 		if (dual)
 			_v1.X -= vp.Width / 32f;
 		_v1.Y = vp.Height * 0.3f;
 		int count = _items.Length;
 		for (int i = 0; i != count; i++) {
-			Color fill = _c2;
+			Color fill = _fill;
 			float scale = 1;
 			ScreenManager.drawString(spriteBatch, Manager.MediumFont,
-					_items[i], _v1, fill, _c1, opt, scale);
+					_items[i], _v1, fill, _stroke, strokeWidth, scale);
 			_v1.Y += lsBig / 2;
 		}
 
@@ -140,12 +140,12 @@ public class CantBuyScreen : Screen, MenuHandler
 			_v1.X = menuOffset + vp.Width / 4f;
 			_v1.Y += lsBig / 2;      // extra separation
 			ScreenManager.drawString(spriteBatch, Manager.MediumFont,
-					desc1, _v1, _c2, _c1, opt);
+					desc1, _v1, _fill, _stroke, strokeWidth);
 			if (desc2 != null) {
 				_v1.Y += lsBig / 2;
 				_v1.X += 64;
 				ScreenManager.drawString(spriteBatch, Manager.MediumFont,
-						desc2, _v1, _c2, _c1, opt);
+						desc2, _v1, _fill, _stroke, strokeWidth);
 			}
 		}
 

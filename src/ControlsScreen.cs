@@ -8,9 +8,9 @@ public class ControlsScreen : Screen, MenuHandler
 	private MenuManager _mm = new MenuManager();
 	private Texture2D _texController;
 
-	private Color _c1 = new Color(Color.Black, 255);
-	private Color _c2 = new Color(Color.White, 255);
-	private Color _c3;
+	private Color _stroke = new Color(Color.Black, 255);
+	private Color _fill = new Color(Color.White, 255);
+	private Color _highlight;
 	private Vector2 _v1;
 
 	public override void loadContent()
@@ -47,8 +47,8 @@ public class ControlsScreen : Screen, MenuHandler
 	public override void draw(float transition)
 	{
 		const string header = "Controls";
-		string cancel = null;
-		string confirm = "Back";
+		string btnA = null;
+		string btnB = "Back";
 
 		SpriteBatch sb = Manager.SpriteBatch;
 		sb.Begin();
@@ -62,58 +62,58 @@ public class ControlsScreen : Screen, MenuHandler
 		}
 
 		Color color = ((BackgroundScreen)Manager.Screens[0]).HueFG;
-		_c3.R = color.R;
-		_c3.G = color.G;
-		_c3.B = color.B;
+		_highlight.R = color.R;
+		_highlight.G = color.G;
+		_highlight.B = color.B;
 
 		if (transition > 0)
 		{
 			float a = 1 - (float)Math.Pow(transition, 2);
-			_c1.A = (byte)(a * 255);
-			_c2.A = (byte)(a * 255);
-			_c3.A = (byte)(a * 255);
+			_stroke.A = (byte)(a * 255);
+			_fill.A = (byte)(a * 255);
+			_highlight.A = (byte)(a * 255);
 		}
 		else
 		{
-			_c1.A = 255;
-			_c2.A = 255;
-			_c3.A = 255;
+			_stroke.A = 255;
+			_fill.A = 255;
+			_highlight.A = 255;
 		}
 
-		int ta = transition > 0 ? 0 : 3;
+		int strokeWidth = transition > 0 ? 0 : 3;
 
 		_v1.X = -adj + vp.Width / 4f;
 		_v1.Y = MainMenuScreen.TITLE_Y;
-		ScreenManager.drawString(sb, Manager.SuperFont, header, _v1, _c2, _c1, ta, 1.0f);
+		ScreenManager.drawString(sb, Manager.SuperFont, header, _v1, _fill, _stroke, strokeWidth, 1.0f);
 
 		if (transition <= 0)
 		{
-			if (cancel != null)
+			if (btnA != null)
 			{
 				_v1.X = MainMenuScreen.BTN_A_X;
 				_v1.Y = MainMenuScreen.BTN_A_Y;
 
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnA, _v1, Color.White);
 				_v1.X += 40;
-				ScreenManager.drawString(sb, Manager.MediumFont, cancel, _v1,
+				ScreenManager.drawString(sb, Manager.MediumFont, btnA, _v1,
 					Color.White, Color.Black, 1, 1.0f);
 			}
 
-			if (confirm != null)
+			if (btnB != null)
 			{
 				_v1.X = MainMenuScreen.BTN_B_X;
 				_v1.Y = MainMenuScreen.BTN_B_Y;
 
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnB, _v1, Color.White);
 				_v1.X += 40;
-				ScreenManager.drawString(sb, Manager.MediumFont, confirm, _v1,
+				ScreenManager.drawString(sb, Manager.MediumFont, btnB, _v1,
 					Color.White, Color.Black, 1, 1.0f);
 			}
 		}
 
 		_v1.X = -138 + adj + vp.Width / 3f;
 		_v1.Y = vp.Height * 0.2f;
-		sb.Draw(_texController, _v1, _c2);
+		sb.Draw(_texController, _v1, _fill);
 
 		sb.End();
 	}

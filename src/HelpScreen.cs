@@ -7,9 +7,9 @@ public class HelpScreen : Screen, MenuHandler
 {
 
 	private MenuManager _mm = new MenuManager();
-	private Color _c1 = new Color(Color.Black, 255);
-	private Color _c2 = new Color(Color.White, 255);
-	private Color _c3 = new Color();
+	private Color _stroke = new Color(Color.Black, 255);
+	private Color _fill = new Color(Color.White, 255);
+	private Color _highlight = new Color();
 	private Vector2 _v1 = new Vector2();
 	private int _help = 1;
 
@@ -197,76 +197,76 @@ public class HelpScreen : Screen, MenuHandler
 			pixelMoveX = (int)((float)Math.Pow(transition, 2) * viewport.Width * 3f / 4f);
 
 		Color hueFG = ((BackgroundScreen)Manager.Screens[0]).HueFG;
-		_c3.R = hueFG.R;
-		_c3.G = hueFG.G;
-		_c3.B = hueFG.B;
+		_highlight.R = hueFG.R;
+		_highlight.G = hueFG.G;
+		_highlight.B = hueFG.B;
 		float alpha;
 
 		if (0f < transition)
 		{
 			alpha = 1f - (float)Math.Pow(transition, 2);
-			_c1.A = (byte)(alpha * 255);
-			_c2.A = (byte)(alpha * 255);
-			_c3.A = (byte)(alpha * 255);
+			_stroke.A = (byte)(alpha * 255);
+			_fill.A = (byte)(alpha * 255);
+			_highlight.A = (byte)(alpha * 255);
 		}
 		else
 		{
-			_c1.A = 255;
-			_c2.A = 255;
-			_c3.A = 255;
+			_stroke.A = 255;
+			_fill.A = 255;
+			_highlight.A = 255;
 		}
 
-		int titleWidth = (int)(1.2 * Manager.LargeFont.LineSpacing);
+		int lsBig = (int)(1.2 * Manager.LargeFont.LineSpacing);
 
-		float maxTextWidth = 0f < transition ? 0 : 3;
+		int strokeWidth = 0f < transition ? 0 : 3;
 
 		_v1.X = -pixelMoveX + viewport.Width / 4f;
 		_v1.Y = MainMenuScreen.TITLE_Y;
-		ScreenManager.drawString(spriteBatch, Manager.SuperFont, title, _v1, _c2, _c1, (int)maxTextWidth, 1f);
+		ScreenManager.drawString(spriteBatch, Manager.SuperFont, title, _v1, _fill, _stroke, strokeWidth, 1f);
 
-		maxTextWidth = 0f < transition ? 0 : 2;
+		strokeWidth = 0f < transition ? 0 : 2;
 
 		string nextShape = "next";
 
 		_v1.X = pixelMoveX + GameplayScreen.PREVIEW_X + 55;
 		_v1.Y = 80;
-		ScreenManager.drawString(spriteBatch, Manager.MediumFont, nextShape, _v1, _c2, _c1, (int)maxTextWidth, 1f);
+		ScreenManager.drawString(spriteBatch, Manager.MediumFont, nextShape, _v1, _fill, _stroke, strokeWidth, 1f);
 		nextShape = "shape";
 		_v1.X -= 8;
 		_v1.Y += 22;
-		ScreenManager.drawString(spriteBatch, Manager.MediumFont, nextShape, _v1, _c2, _c1, (int)maxTextWidth, 1f);
+		ScreenManager.drawString(spriteBatch, Manager.MediumFont, nextShape, _v1, _fill, _stroke, strokeWidth, 1f);
 
 		string mode = _help == 1 ? "[ RingTrix, BlokTrix, RainTrix," : _help == 2 ? "[ QuarTrix, TriTrix ]" : "[ ClearTrix ]";
 
 		_v1.X = pixelMoveX + viewport.Width / 4f + 213;
-		_v1.Y = MainMenuScreen.TITLE_Y + titleWidth * 1.5f;
+		_v1.Y = MainMenuScreen.TITLE_Y + lsBig * 1.5f;
 
 		if (_help != 1)
 			_v1.X += 50;
 
-		ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _c2, _c1, (int)maxTextWidth, 1f);
+		ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _fill, _stroke, strokeWidth, 1f);
 
 		if (_help == 1)
 		{
 			mode = "RadTrix, CoolTrix ]";
 			_v1.X += 182;
-			_v1.Y += titleWidth / 2;
-			ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _c2, _c1, (int)maxTextWidth, 1f);
+			_v1.Y += lsBig / 2;
+			ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _fill, _stroke, strokeWidth, 1f);
 		}
 
 		mode = "Move and rotate the falling shape...";
 		_v1.X = pixelMoveX + viewport.Width / 4f - viewport.Width / 16f;
-		_v1.Y = 368 - titleWidth - titleWidth / 2 - 3;
-		ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _c2, _c1, (int)maxTextWidth, 1f);
+		_v1.Y = 368 - lsBig - lsBig / 2 - 3;
+		ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _fill, _stroke, strokeWidth, 1f);
 
 		mode = _help == 1 ? "...to get 3 in a row or column of the same color." : _help == 2 ? "...to form an unbroken ring around the board." : "...to get 4 in a row or column of the same color.";
 		_v1.X = pixelMoveX + viewport.Width / 4f + 120;
 		_v1.Y = 498;
-		ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _c2, _c1, (int)maxTextWidth, 1f);
+		ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _fill, _stroke, strokeWidth, 1f);
 		mode = _help == 1 ? "In some play modes, diagonals also count!" : _help == 2 ? "Try to complete multiple rings at once!" : "Clear a level by destroying all the targets.";
-		_v1.Y += titleWidth / 2;
+		_v1.Y += lsBig / 2;
 		_v1.X += 32;
-		ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _c2, _c1, (int)maxTextWidth, 1f);
+		ScreenManager.drawString(spriteBatch, Manager.MediumFont, mode, _v1, _fill, _stroke, strokeWidth, 1f);
 
 		if (transition <= 0f)
 		{
@@ -295,7 +295,7 @@ public class HelpScreen : Screen, MenuHandler
 				spriteBatch.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnX, _v1, Color.White);
 
 				_v1.X += 40;
-				ScreenManager.drawString(spriteBatch, Manager.MediumFont, prev, _v1, _c3, Color.Black, 1, 1f);
+				ScreenManager.drawString(spriteBatch, Manager.MediumFont, prev, _v1, _highlight, Color.Black, 1, 1f);
 			}
 		}
 

@@ -20,9 +20,9 @@ public class MainMenuScreen : Screen, MenuHandler
 	public const int BTN_X_X = 321;
 	public const int BTN_X_Y = 616;
 
-	private Color _c1 = new Color(Color.Black, 255); // outline
-	private Color _c2 = new Color(Color.White, 255); // fill
-	private Color _c3 = new Color();
+	private Color _stroke = new Color(Color.Black, 255); // outline
+	private Color _fill = new Color(Color.White, 255); // fill
+	private Color _highlight = new Color();
 	private Vector2 _v1 = new Vector2();
 
 	public const int SND_MENU_NAV = 4;
@@ -64,7 +64,7 @@ public class MainMenuScreen : Screen, MenuHandler
 	public override void draw(float transition)
 	{
 		string title = "Concentrix";
-		((MainMenuScreen)Manager.Screens[1]).drawMenu(transition, title, _mm, false, null, null, "Select", null);
+		drawMenu(transition, title, _mm, false, null, null, "Select", null);
 	}
 
 	public void drawMenu(float transition, string title,
@@ -82,20 +82,20 @@ public class MainMenuScreen : Screen, MenuHandler
 		}
 
 		Color cfg = ((BackgroundScreen)Manager.Screens[0]).HueFG;
-		_c3.R = cfg.R;
-		_c3.G = cfg.G;
-		_c3.B = cfg.B;
+		_highlight.R = cfg.R;
+		_highlight.G = cfg.G;
+		_highlight.B = cfg.B;
 
 		// fade in menu
 		if (0 < transition) {
 			float alpha = 1 - (float)Math.Pow(transition, 2);
-			_c1.A = (byte)(alpha * 255);
-			_c2.A = (byte)(alpha * 255);
-			_c3.A = (byte)(alpha * 255);
+			_stroke.A = (byte)(alpha * 255);
+			_fill.A = (byte)(alpha * 255);
+			_highlight.A = (byte)(alpha * 255);
 		} else {
-			_c1.A = 255;
-			_c2.A = 255;
-			_c3.A = 255;
+			_stroke.A = 255;
+			_fill.A = 255;
+			_highlight.A = 255;
 		}
 
 		// animate option hilight
@@ -104,27 +104,27 @@ public class MainMenuScreen : Screen, MenuHandler
 
 		int lsBig = (int)(Manager.LargeFont.LineSpacing * 1.2);
 
-		int opt = 0 < transition ? 0 : 3;
+		int strokeWidth = 0 < transition ? 0 : 3;
 		_v1.X = -menuOffset + vp.Width / 4f;
 		_v1.Y = TITLE_Y;
 		ScreenManager.drawString(spriteBatch, Manager.SuperFont,
-				title, _v1, _c2, _c1, opt);
+				title, _v1, _fill, _stroke, strokeWidth);
 		if (Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode
 				&& title == "Concentrix") {
 			_v1.Y += lsBig * 1.5f;
 			_v1.X += vp.Width / 3f;
 			ScreenManager.drawString(spriteBatch, Manager.MediumFont,
-					"TRIAL VERSION", _v1, _c2, _c1, opt);
+					"TRIAL VERSION", _v1, _fill, _stroke, strokeWidth);
 		}
 
 		_v1.X = menuOffset + vp.Width / 3f;
 		_v1.Y = vp.Height * 0.3f;
 		int count = dual ? mm.Items.Length / 2 : mm.Items.Length;
 		for (int i = 0; i != count; i++) {
-			Color fill = i == mm.SelectedIndex ? _c3 : _c2;
+			Color fill = i == mm.SelectedIndex ? _highlight : _fill;
 			float scale = i == mm.SelectedIndex ? animate : 1;
 			ScreenManager.drawString(spriteBatch, Manager.LargeFont,
-					mm.Items[i], _v1, fill, _c1, opt, scale);
+					mm.Items[i], _v1, fill, _stroke, strokeWidth, scale);
 			_v1.Y += lsBig;
 		}
 
@@ -133,27 +133,27 @@ public class MainMenuScreen : Screen, MenuHandler
 			_v1.Y = vp.Height * 0.3f;
 			count = mm.Items.Length;
 			for (int i = mm.Items.Length / 2; i != count; i++) {
-				Color fill = i == mm.SelectedIndex ? _c3 : _c2;
+				Color fill = i == mm.SelectedIndex ? _highlight : _fill;
 				float scale = i == mm.SelectedIndex ? animate : 1;
 				ScreenManager.drawString(spriteBatch, Manager.LargeFont,
-						mm.Items[i], _v1, fill, _c1, opt, scale);
+						mm.Items[i], _v1, fill, _stroke, strokeWidth, scale);
 				_v1.Y += lsBig;
 			}
 		}
 
 		if (desc1 != null) {
-			opt = 0 < transition ? 0 : 2;
+			strokeWidth = 0 < transition ? 0 : 2;
 			_v1.X = menuOffset + vp.Width / 4f;
 			if (desc2 == null) {
 				_v1.Y += lsBig / 4;         // additional separation
 			}
 			ScreenManager.drawString(spriteBatch, Manager.MediumFont,
-					desc1, _v1, _c2, _c1, opt);
+					desc1, _v1, _fill, _stroke, strokeWidth);
 			if (desc2 != null) {
 				_v1.Y += lsBig / 2;
 				_v1.X += 32;
 				ScreenManager.drawString(spriteBatch, Manager.MediumFont,
-						desc2, _v1, _c2, _c1, opt);
+						desc2, _v1, _fill, _stroke, strokeWidth);
 			}
 		}
 

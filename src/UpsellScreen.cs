@@ -7,9 +7,9 @@ public class UpsellScreen : Screen, MenuHandler
 {
 	private MenuManager _mm = new MenuManager();
 
-	private Color _c1 = new Color(Color.Black, 255);
-	private Color _c2 = new Color(Color.White, 255);
-	private Color _c3;
+	private Color _stroke = new Color(Color.Black, 255);
+	private Color _fill = new Color(Color.White, 255);
+	private Color _highlight;
 	private Vector2 _v1;
 
 	private string[] _items = new string[]
@@ -66,9 +66,9 @@ public class UpsellScreen : Screen, MenuHandler
 		const string header = "Unlock Full Game";
 		const string msg1 = "Visit   www.gamestudio.example   for more";
 		const string msg2 = "great games and free downloadable content";
-		const string cancel = "Exit";
-		const string confirm = "Main Menu";
-		const string market = "Unlock Full Game";
+		const string btnA = "Exit";
+		const string btnB = "Main Menu";
+		const string btnX = "Unlock Full Game";
 
 		SpriteBatch sb = Manager.SpriteBatch;
 		sb.Begin();
@@ -82,31 +82,31 @@ public class UpsellScreen : Screen, MenuHandler
 		}
 
 		Color color = ((BackgroundScreen)Manager.Screens[0]).HueFG;
-		_c3.R = color.R;
-		_c3.G = color.G;
-		_c3.B = color.B;
+		_highlight.R = color.R;
+		_highlight.G = color.G;
+		_highlight.B = color.B;
 
 		if (transition > 0)
 		{
 			float a = 1 - (float)Math.Pow(transition, 2);
-			_c1.A = (byte)(a * 255);
-			_c2.A = (byte)(a * 255);
-			_c3.A = (byte)(a * 255);
+			_stroke.A = (byte)(a * 255);
+			_fill.A = (byte)(a * 255);
+			_highlight.A = (byte)(a * 255);
 		}
 		else
 		{
-			_c1.A = 255;
-			_c2.A = 255;
-			_c3.A = 255;
+			_stroke.A = 255;
+			_fill.A = 255;
+			_highlight.A = 255;
 		}
 
 		int inc = (int)(1.2 * Manager.LargeFont.LineSpacing);
-		int ta = transition > 0 ? 0 : 3;
+		int strokeWidth = transition > 0 ? 0 : 3;
 
 		_v1.X = -adj + vp.Width / 4f;
 		_v1.Y = MainMenuScreen.TITLE_Y;
 		_v1.X -= vp.Width / 16f;
-		ScreenManager.drawString(sb, Manager.SuperFont, header, _v1, _c2, _c1, ta, 1.0f);
+		ScreenManager.drawString(sb, Manager.SuperFont, header, _v1, _fill, _stroke, strokeWidth, 1.0f);
 
 		_v1.X = adj + vp.Width / 3f;
 		_v1.Y = vp.Height * 0.3f;
@@ -117,55 +117,55 @@ public class UpsellScreen : Screen, MenuHandler
 		
 		for (int i = 0; i != numItems; ++i)
 		{
-			Color c = _c2;
+			Color c = _fill;
 			float uiscale = 1.0f;
-			ScreenManager.drawString(sb, Manager.LargeFont, _items[i], _v1, c, _c1, ta, uiscale);
+			ScreenManager.drawString(sb, Manager.LargeFont, _items[i], _v1, c, _stroke, strokeWidth, uiscale);
 			_v1.Y += inc;
 			_v1.X += 32;
 		}
 
-		ta = transition > 0 ? 0 : 2;
+		strokeWidth = transition > 0 ? 0 : 2;
 
 		if (msg1 != null)
 		{
 			_v1.X = adj + vp.Width / 4f;
 			_v1.Y += inc / 2;
 
-			ScreenManager.drawString(sb, Manager.MediumFont, msg1, _v1, _c2, _c1, ta, 1.0f);
+			ScreenManager.drawString(sb, Manager.MediumFont, msg1, _v1, _fill, _stroke, strokeWidth, 1.0f);
 		}
 
 		if (msg2 != null)
 		{
 			_v1.Y += inc / 2;
 			_v1.X += 64;
-			ScreenManager.drawString(sb, Manager.MediumFont, msg2, _v1, _c2, _c1, ta, 1.0f);
+			ScreenManager.drawString(sb, Manager.MediumFont, msg2, _v1, _fill, _stroke, strokeWidth, 1.0f);
 		}
 
 		if (transition <= 0)
 		{
-			if (cancel != null)
+			if (btnA != null)
 			{
 				_v1.X = MainMenuScreen.BTN_A_X;
 				_v1.Y = MainMenuScreen.BTN_A_Y;
 
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnA, _v1, Color.White);
 				_v1.X += 40;
-				ScreenManager.drawString(sb, Manager.MediumFont, cancel, _v1,
+				ScreenManager.drawString(sb, Manager.MediumFont, btnA, _v1,
 					Color.White, Color.Black, 1, 1.0f);
 			}
 
-			if (confirm != null)
+			if (btnB != null)
 			{
 				_v1.X = MainMenuScreen.BTN_B_X;
 				_v1.Y = MainMenuScreen.BTN_B_Y;
 				
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnB, _v1, Color.White);
 				_v1.X += 40;
-				ScreenManager.drawString(sb, Manager.MediumFont, confirm, _v1,
+				ScreenManager.drawString(sb, Manager.MediumFont, btnB, _v1,
 					Color.White, Color.Black, 1, 1.0f);
 			}
 
-			if (market != null)
+			if (btnX != null)
 			{
 				_v1.X = MainMenuScreen.BTN_X_X;
 				_v1.Y = MainMenuScreen.BTN_X_Y;
@@ -173,13 +173,13 @@ public class UpsellScreen : Screen, MenuHandler
 				sb.Draw(((BackgroundScreen)Manager.Screens[0])._texBtnX, _v1, Color.White);
 				_v1.X += 40;
 
-				float elapsedSeconds = ScreenManager._gameTime.TotalGameTime.Milliseconds;
-				float s = (float)Math.Sin(elapsedSeconds / 1000f * 2.0f * Math.PI);
+				float milliseconds = ScreenManager._gameTime.TotalGameTime.Milliseconds;
+				float s = (float)Math.Sin(milliseconds / 1000f * 2.0f * Math.PI);
 				Color c = (s < 0 ? Color.Black : Color.White);
 
-				Color fill = Color.Lerp(_c3, c, Math.Abs(s) * 0.25f);
+				Color fill = Color.Lerp(_highlight, c, Math.Abs(s) * 0.25f);
 
-				ScreenManager.drawString(sb, Manager.MediumFont, market, _v1,
+				ScreenManager.drawString(sb, Manager.MediumFont, btnX, _v1,
 					fill, Color.Black, 1, 1.0f);
 			}
 		}
