@@ -73,7 +73,7 @@ public class BackgroundScreen : Screen
             var w   = _bg._w;
             var h   = _bg._h;
             var size    = 2.0317461f;
-            var angle   = (0.2f * _bg._t) * 3.14159265f / 180;
+            var angle   = (0.2f * _bg._t) * MathHelper.Pi / 180;
             pos.X       = x;
             pos.Y       = y;
             sb.Draw(_texBlocks, fp, null, _hueBG, angle, pos, size * (16f / w), SpriteEffects.None, 0);
